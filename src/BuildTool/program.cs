@@ -10,7 +10,7 @@ namespace BuildTool
         /// Compiles a project using a batch script.
         /// </summary>
         /// <param name="args">Command line arguments that must include the project path.</param>
-        static void Second(string[] args)
+        static void Main(string[] args)
         {
             // Exactly one argument is accepted, so a path containing spaces must be quoted.
             if (args.Length != 1)
@@ -37,6 +37,7 @@ namespace BuildTool
             ProcessStartInfo start = new ProcessStartInfo
             {
                 FileName = compileScript,
+                WorkingDirectory = projectPath,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
                 UseShellExecute = false,

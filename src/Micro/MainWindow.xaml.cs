@@ -118,9 +118,6 @@ namespace Micro
                     Directory.CreateDirectory(projectPath);
                 }
 
-                MicroIDE.RootFiles projectHandler = new MicroIDE.RootFiles(projectPath, projectName);
-                projectHandler.CreateRootFiles();
-
                 string sourceBuildExePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Build.exe");
                 string destinationBuildExePath = Path.Combine(projectPath, "Build.exe");
 
@@ -188,23 +185,22 @@ namespace Micro
                         newFileName += selectedFileType;
                     }
 
-                    // Only the last extension is stripped. For example, "Main.designer.cs" gives
-                    // "Main.designer", so the paired files become Main.designer.de and
-                    // Main.designer.fu.
-                    string newFileNameWithoutExt = Path.GetFileNameWithoutExtension(newFileName);
-                    string deFilePath = Path.Combine(projectPath, $"{newFileNameWithoutExt}.de");
-                    string fuFilePath = Path.Combine(projectPath, $"{newFileNameWithoutExt}.fu");
+                    // The chosen type's extension is stripped. For example, "Main" and
+                    // "Main.designer.cs" both give the pair Main.designer.cs and Main.cs.
+                    string newFileNameWithoutExt = newFileName.Substring(0, newFileName.Length - selectedFileType.Length);
+                    string deFilePath = Path.Combine(projectPath, $"{newFileNameWithoutExt}.designer.cs");
+                    string fuFilePath = Path.Combine(projectPath, $"{newFileNameWithoutExt}.cs");
 
-                    string selectedFilePath = selectedFileType == ".de" ? deFilePath : fuFilePath;
+                    string selectedFilePath = selectedFileType == ".designer.cs" ? deFilePath : fuFilePath;
                     string content = selectedFileType == ".cs" ? "public class ClassName {\n\n}" : "// New file content";
                     File.WriteAllText(selectedFilePath, content);
 
                     // Create the other linked file if not already existing
-                    if (selectedFileType == ".de" && !File.Exists(fuFilePath))
+                    if (selectedFileType == ".designer.cs" && !File.Exists(fuFilePath))
                     {
                         File.WriteAllText(fuFilePath, "// Function file linked to UI");
                     }
-                    else if (selectedFileType == ".fu" && !File.Exists(deFilePath))
+                    else if (selectedFileType == ".cs" && !File.Exists(deFilePath))
                     {
                         File.WriteAllText(deFilePath, "// UI file linked to Function");
                     }
