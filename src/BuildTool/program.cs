@@ -46,11 +46,14 @@ namespace BuildTool
 
             using (Process process = Process.Start(start))
             {
+                // Both streams are drained while the script runs, so a full pipe cannot block it.
+                var error = process.StandardError.ReadToEndAsync();
+                string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 // Standard output is printed before the error text, so the two streams are not
                 // interleaved.
-                Console.WriteLine(process.StandardOutput.ReadToEnd());
-                Console.Error.WriteLine(process.StandardError.ReadToEnd());
+                Console.WriteLine(output);
+                Console.Error.WriteLine(error.Result);
             }
         }
     }

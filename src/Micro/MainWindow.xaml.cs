@@ -292,9 +292,8 @@ namespace Micro
                         return;
                     }
 
-                    // The save path is rebuilt from projectPath and the header, which holds only
-                    // the file name, not from the tab's Tag.
-                    string fullPath = Path.Combine(projectPath, fileName);
+                    // The tab's Tag holds the path the file was opened from, so it is saved there.
+                    string fullPath = selectedTab.Tag.ToString();
 
                     try
                     {
@@ -344,11 +343,13 @@ namespace Micro
             {
                 using (Process process = Process.Start(psi))
                 {
+                    // The error stream is read in the background, so a full pipe cannot block
+                    // dotnet.
+                    var error = process.StandardError.ReadToEndAsync();
                     string output = process.StandardOutput.ReadToEnd();
-                    string error = process.StandardError.ReadToEnd();
                     process.WaitForExit();
 
-                    MessageBox.Show(output + "\n" + error, "Build Output", MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show(output + "\n" + error.Result, "Build Output", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
             catch (Exception ex)
@@ -472,13 +473,13 @@ namespace Micro
 
                     using (var zipProcess = Process.Start(zipStartInfo))
                     {
+                        var error = zipProcess.StandardError.ReadToEndAsync();
                         string output = zipProcess.StandardOutput.ReadToEnd();
-                        string error = zipProcess.StandardError.ReadToEnd();
                         zipProcess.WaitForExit();
 
                         // Shows stdout when present, otherwise stderr; if both are empty, the box
                         // is empty.
-                        MessageBox.Show(string.IsNullOrWhiteSpace(output) ? error : output, "Zip Command Output", MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBox.Show(string.IsNullOrWhiteSpace(output) ? error.Result : output, "Zip Command Output", MessageBoxButton.OK, MessageBoxImage.Information);
                     }
                 }
             }

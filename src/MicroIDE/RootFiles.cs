@@ -272,7 +272,7 @@ dotnet build";
             ""type"": ""coreclr"",
             ""request"": ""launch"",
             ""preLaunchTask"": ""build"",
-            ""program"": ""${{workspaceFolder}}/bin/Debug/net6.0-windows/{projectName}.exe"",
+            ""program"": ""${{workspaceFolder}}/bin/Debug/net462/{projectName}.exe"",
             ""args"": [],
             ""cwd"": ""${{workspaceFolder}}"",
             ""stopAtEntry"": false,

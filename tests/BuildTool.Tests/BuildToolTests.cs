@@ -42,9 +42,13 @@ namespace BuildTool.Tests
 
             using (Process process = Process.Start(psi))
             {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
+                var output = process.StandardOutput.ReadToEndAsync();
+                // A Build.exe that hangs is stopped, so the test fails instead of waiting forever.
+                if (!process.WaitForExit(60000))
+                {
+                    process.Kill(true);
+                }
+                return output.Result;
             }
         }
 
@@ -54,7 +58,9 @@ namespace BuildTool.Tests
             string project = NewFolder();
             string elsewhere = NewFolder();
             string script = Path.Combine(project, "build.bat");
-            File.WriteAllText(script, "#!/bin/sh\necho \"error text\" >&2\necho \"built in $(pwd)\"\n");
+            // Each stream gets more text than a pipe holds.
+            File.WriteAllText(script, "#!/bin/sh\nhead -c 100000 /dev/zero | tr '\\0' e >&2\necho \"error text\" >&2\n" +
+                "head -c 100000 /dev/zero | tr '\\0' o\necho \"built in $(pwd)\"\n");
             File.SetUnixFileMode(script, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
 
             string output = RunBuild(elsewhere, project);
