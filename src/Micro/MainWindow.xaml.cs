@@ -60,8 +60,8 @@ namespace Micro
                 projectName = "";
                 string projectPath = "";
                 string projectFilePath = "";
-                string deFilePath = "";
-                string fuFilePath = "";
+                string designerFilePath = "";
+                string codeFilePath = "";
 
                 foreach (string line in lines)
                 {
@@ -79,19 +79,19 @@ namespace Micro
                     }
                     else if (line.StartsWith("DeFile:"))
                     {
-                        deFilePath = Path.Combine(projectPath, line.Replace("DeFile:", "").Trim());
+                        designerFilePath = Path.Combine(projectPath, line.Replace("DeFile:", "").Trim());
                     }
                     else if (line.StartsWith("FuFile:"))
                     {
-                        fuFilePath = Path.Combine(projectPath, line.Replace("FuFile:", "").Trim());
+                        codeFilePath = Path.Combine(projectPath, line.Replace("FuFile:", "").Trim());
                     }
                 }
 
                 // The local projectPath shadows the field, so the field is set only here, after
                 // parsing.
                 this.projectPath = projectPath;
-                OpenFileInTab(deFilePath);
-                OpenFileInTab(fuFilePath);
+                OpenFileInTab(designerFilePath);
+                OpenFileInTab(codeFilePath);
             }
             else
             {
@@ -188,25 +188,25 @@ namespace Micro
                     // The chosen type's extension is stripped. For example, "Main" and
                     // "Main.designer.cs" both give the pair Main.designer.cs and Main.cs.
                     string newFileNameWithoutExt = newFileName.Substring(0, newFileName.Length - selectedFileType.Length);
-                    string deFilePath = Path.Combine(projectPath, $"{newFileNameWithoutExt}.designer.cs");
-                    string fuFilePath = Path.Combine(projectPath, $"{newFileNameWithoutExt}.cs");
+                    string designerFilePath = Path.Combine(projectPath, $"{newFileNameWithoutExt}.designer.cs");
+                    string codeFilePath = Path.Combine(projectPath, $"{newFileNameWithoutExt}.cs");
 
-                    string selectedFilePath = selectedFileType == ".designer.cs" ? deFilePath : fuFilePath;
+                    string selectedFilePath = selectedFileType == ".designer.cs" ? designerFilePath : codeFilePath;
                     string content = selectedFileType == ".cs" ? "public class ClassName {\n\n}" : "// New file content";
                     File.WriteAllText(selectedFilePath, content);
 
                     // Create the other linked file if not already existing
-                    if (selectedFileType == ".designer.cs" && !File.Exists(fuFilePath))
+                    if (selectedFileType == ".designer.cs" && !File.Exists(codeFilePath))
                     {
-                        File.WriteAllText(fuFilePath, "// Function file linked to UI");
+                        File.WriteAllText(codeFilePath, "// Function file linked to UI");
                     }
-                    else if (selectedFileType == ".cs" && !File.Exists(deFilePath))
+                    else if (selectedFileType == ".cs" && !File.Exists(designerFilePath))
                     {
-                        File.WriteAllText(deFilePath, "// UI file linked to Function");
+                        File.WriteAllText(designerFilePath, "// UI file linked to Function");
                     }
 
-                    OpenFileInTab(deFilePath);
-                    OpenFileInTab(fuFilePath);                    
+                    OpenFileInTab(designerFilePath);
+                    OpenFileInTab(codeFilePath);                    
                 }
             }
         }

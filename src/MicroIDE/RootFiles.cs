@@ -32,8 +32,8 @@ namespace MicroIDE
         {
             try
             {
-                CreateDotDeFile();
-                CreateDotFuFile();
+                CreateDesignerFile();
+                CreateCodeFile();
                 CreateCsProjFile();
                 CreateIcpFile();
                 CreateBuildFiles();
@@ -50,7 +50,7 @@ namespace MicroIDE
                 }
 
                 // Create the setup file (install.bat)
-                CreatesetupFile(publishPath);
+                CreateSetupFile(publishPath);
             }
             catch (Exception ex)
             {
@@ -90,12 +90,12 @@ namespace {projectName}
         }
 
 
-        private void CreateDotDeFile()
+        private void CreateDesignerFile()
         {
-            string deFilePath = Path.Combine(projectDirectory, "Form1.designer.cs");
+            string designerFilePath = Path.Combine(projectDirectory, "Form1.designer.cs");
             // This must declare the same namespace and class name as Form1.cs, because the two
             // partial halves are merged into one Form1.
-            string deContent = $@"using System;
+            string designerContent = $@"using System;
 using System.Windows.Forms;
 
 namespace {projectName}
@@ -123,15 +123,15 @@ namespace {projectName}
         }}
     }}
 }}";
-            File.WriteAllText(deFilePath, deContent);
+            File.WriteAllText(designerFilePath, designerContent);
         }
 
-        private void CreateDotFuFile()
+        private void CreateCodeFile()
         {
-            string fuFilePath = Path.Combine(projectDirectory, "Form1.cs");
+            string codeFilePath = Path.Combine(projectDirectory, "Form1.cs");
             // InitializeComponent is defined in the designer half, so this file compiles only
             // together with it.
-            string fuContent = $@"using System;
+            string codeContent = $@"using System;
 using System.Windows.Forms;
 
 namespace {projectName}
@@ -145,7 +145,7 @@ namespace {projectName}
     }}
 }}
 ";
-            File.WriteAllText(fuFilePath, fuContent);
+            File.WriteAllText(codeFilePath, codeContent);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace {projectName}
         /// Moving the project leaves the script pointing at the old locations. bin\Debug\net462
         /// matches the TargetFramework in the generated .csproj.
         /// </summary>
-        public void CreatesetupFile(string publishPath)
+        public void CreateSetupFile(string publishPath)
         {
             // Define the filenames
             string exeFilename = $"{projectName}.exe";
