@@ -110,8 +110,7 @@ namespace Micro
             if (dialog.ShowDialog() == true)
             {
                 projectName = dialog.ProjectName;
-                string projectLocation = dialog.ProjectLocation;
-                projectPath = projectLocation;
+                projectPath = dialog.ProjectLocation;
 
                 if (!Directory.Exists(projectPath))
                 {
@@ -158,7 +157,6 @@ namespace Micro
         {
             string[] relevantFiles = Directory.GetFiles(projectPath, "*.*", SearchOption.TopDirectoryOnly)
                                                .Where(f => f.EndsWith(".designer") ||
-                                                           f.EndsWith(".cs") ||
                                                            f.EndsWith(".cs"))
                                                .ToArray();
 

@@ -49,8 +49,8 @@ namespace Micro
             {
                 Directory.CreateDirectory(ProjectLocation);
             }
-            MicroIDE.RootFiles f = new MicroIDE.RootFiles(ProjectLocation,ProjectName);
-            f.CreateRootFiles();
+            MicroIDE.RootFiles rootFiles = new MicroIDE.RootFiles(ProjectLocation,ProjectName);
+            rootFiles.CreateRootFiles();
             // This must run before SaveProjectDetails, because the details file is written into
             // the bin folder created here.
             CreateDefaultFilesAndDirectories();
